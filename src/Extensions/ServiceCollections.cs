@@ -26,6 +26,7 @@ namespace PelnoVex.Extensions
 
             Services.AddScoped<ICodeProduceService, UserkeyProduceService>();
             Services.AddScoped<FileUploadService>();
+            Services.AddScoped<ZipService>();
             Services.AddScoped<EmailService>();
             
             return Services;
