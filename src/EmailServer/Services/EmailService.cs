@@ -32,7 +32,7 @@ namespace PelnoVex.EmailServer.Services
                 {
                     return;
                 }
-                mailMsg.From = new MailAddress(_mailConfig.MailFrom);
+                mailMsg.From = new MailAddress(_mailConfig.MailFrom, _mailConfig.MailFromDisplay);
 
                 foreach (var item in data.EmailTo)
                 {
