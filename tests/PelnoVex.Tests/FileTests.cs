@@ -40,13 +40,13 @@ namespace PelnoVex.Tests
             return await _service.CreateFile("a/b", "x.txt", Upload(_content), _config);
         }
 
-        private string StoredPath => Path.Combine(_config.Folders, "uploads", "a", "b", "x.txt");
+        private string StoredPath => Path.Combine(_config.Folders, _config.RootPath, "a", "b", "x.txt");
 
         [Fact]
         public void CreateDirectory_MakesFolderUnderRoot()
         {
             Assert.Equal(Tuple.Create(true, ""), _service.CreateDirectory("a/b", _config));
-            Assert.True(Directory.Exists(Path.Combine(_config.Folders, "uploads", "a", "b")));
+            Assert.True(Directory.Exists(Path.GetDirectoryName(StoredPath)));
             Assert.Equal(Tuple.Create(false, "目錄已存在"), _service.CreateDirectory("a/b", _config));
         }
 
