@@ -103,6 +103,31 @@ namespace PelnoVex.Tests
             Assert.False(_service.Delete("a/b", "none.txt", _config));
         }
 
+        [Fact]
+        public async Task ParentFolderSegments_StayInsideUploadRoot()
+        {
+            string outside = Path.Combine(_config.Folders, "x.txt");
+            Directory.CreateDirectory(_config.Folders);
+            File.WriteAllBytes(outside, _content);
+
+            Assert.Equal(Tuple.Create(false, "非法的路徑"), _service.CreateDirectory("../outside", _config));
+            Assert.False(Directory.Exists(Path.Combine(_config.Folders, "outside")));
+            Assert.Equal(Tuple.Create(false, "非法的路徑", ""), await _service.CreateFile("..", "x.txt", Upload(Encoding.UTF8.GetBytes("new")), _config));
+            Assert.False(await _service.CheckExist("..", "x.txt", null!, _config));
+            Assert.Empty(await _service.GetFile("..", "x.txt", _config));
+            Assert.False(_service.Delete("..", "x.txt", _config));
+            Assert.Equal(_content, File.ReadAllBytes(outside));
+        }
+
+        [Fact]
+        public async Task GetFile_OfIllegalFileName_ReadsNothing()
+        {
+            _service.CreateDirectory("a/b", _config);
+            await _service.CreateFile("a/b", "x y.txt", Upload(_content), _config);
+
+            Assert.Empty(await _service.GetFile("a/b", "x y.txt", _config));
+        }
+
         [Theory]
         [InlineData("report_1.txt", true)]
         [InlineData("report 1.txt", false)]

@@ -56,6 +56,16 @@ namespace PelnoVex.Tests
         }
 
         [Fact]
+        public void SendEmail_ToInvalidAddress_Throws()
+        {
+            var request = Request();
+            request.EmailTo.Add("not an address");
+
+            Assert.Throws<FormatException>(() => Service("noreply@example.org").SendEmail(request));
+            Assert.Equal(0, _server.ReceivedEmailCount);
+        }
+
+        [Fact]
         public void SendEmail_WithoutMailFrom_SendsNothing()
         {
             Service(null).SendEmail(Request());

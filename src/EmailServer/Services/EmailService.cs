@@ -25,7 +25,7 @@ namespace PelnoVex.EmailServer.Services
         {
             try
             {
-                MailMessage mailMsg = new MailMessage();
+                using MailMessage mailMsg = new MailMessage();
 
                 /* 收件與寄件資訊 */
                 if (_mailConfig.MailFrom == null)
@@ -45,7 +45,7 @@ namespace PelnoVex.EmailServer.Services
                 mailMsg.IsBodyHtml = true;
                 mailMsg.BodyEncoding = Encoding.UTF8;
 
-                SmtpClient client = new SmtpClient();
+                using SmtpClient client = new SmtpClient();
 
                 /* SMTP Server設定 */
                 client.Host = _mailConfig.MailServer;
@@ -60,6 +60,7 @@ namespace PelnoVex.EmailServer.Services
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }

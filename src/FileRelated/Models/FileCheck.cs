@@ -63,7 +63,7 @@ namespace PelnoVex.FileRelated.Models
 
             // split up any folder names into individual strings, e.g. "some/path/here"
             List<string>? subdirs = Paths?.Select(Item => Item?.TrimStart('/').TrimEnd('/').Split('/'))?.Where(Item => Item != null).SelectMany(Item => Item).ToList();
-            if (subdirs != null && subdirs.Any(dir => Path.IsPathRooted(dir)))
+            if (subdirs != null && subdirs.Any(dir => Path.IsPathRooted(dir) || dir.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Contains("..")))
             {
                 return new Tuple<bool, string>(false, "非法的路徑");
             }
@@ -95,7 +95,7 @@ namespace PelnoVex.FileRelated.Models
             // split up any folder names into individual strings, e.g. "some/path/here"
             List<string>? subdirs = splitItems.SelectMany(Item => Item).ToList();
 
-            if (subdirs != null && subdirs.Any(dir => Path.IsPathRooted(dir)))
+            if (subdirs != null && subdirs.Any(dir => Path.IsPathRooted(dir) || dir.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Contains("..")))
             {
                 return new Tuple<bool, string>(false, "非法的路徑");
             }
@@ -117,7 +117,7 @@ namespace PelnoVex.FileRelated.Models
 
             // split up any folder names into individual strings, e.g. "some/path/here"
             List<string>? subdirs = Paths?.Select(Item => Item?.TrimStart('/').TrimEnd('/').Split('/'))?.Where(Item => Item != null).SelectMany(Item => Item).ToList();
-            if (subdirs != null && subdirs.Any(dir => Path.IsPathRooted(dir)))
+            if (subdirs != null && subdirs.Any(dir => Path.IsPathRooted(dir) || dir.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Contains("..")))
             {
                 return new Tuple<bool, string>(false, "非法的路徑");
             }
@@ -166,7 +166,10 @@ namespace PelnoVex.FileRelated.Models
 
         public string CombineRootFileName(IEnumerable<string>? paths)
         {
-            VerifyFileName();
+            if (!VerifyFileName().Item1)
+            {
+                return string.Empty;
+            }
             if (paths == null)
             {
                 paths = new List<string>();
@@ -174,7 +177,7 @@ namespace PelnoVex.FileRelated.Models
             var list = paths.ToList();
             list.Add(filename);
             var tmp = this.CombineRootPaths(list);
-            return tmp.Item2;
+            return tmp.Item1 ? tmp.Item2 : string.Empty;
         }
 
 

@@ -39,7 +39,7 @@ namespace PelnoVex.FileRelated.Models
             // split up any folder names into individual strings, e.g. "some/path/here"
             List<string>? subdirs = splitItems.SelectMany(Item => Item).ToList();
 
-            if (subdirs != null && subdirs.Any(dir => Path.IsPathRooted(dir)))
+            if (subdirs != null && subdirs.Any(dir => Path.IsPathRooted(dir) || dir.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Contains("..")))
             {
                 return new Tuple<bool, string>(false, "非法的路徑");
             }

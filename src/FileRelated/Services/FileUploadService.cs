@@ -192,7 +192,7 @@ namespace PelnoVex.FileRelated.Services
             FileCheck fileChk = new FileCheck(path, folder, filename);
             Tuple<bool, string> fileresult = fileChk.CombineRootFileName();
 
-            var result = fileChk.DeleteFile(fileresult.Item2);
+            var result = fileresult.Item1 && fileChk.DeleteFile(fileresult.Item2);
             return result;
         }
     }
