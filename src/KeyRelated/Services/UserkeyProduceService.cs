@@ -22,13 +22,13 @@ namespace PelnoVex.KeyRelated.Services
             Aes aes = Aes.Create();
             aes.Mode = CipherMode.CBC;
             aes.Padding = PaddingMode.PKCS7;
-            var tag = aes.CreateDecryptor(Encoding.UTF8.GetBytes(_keyInfo.Key), Encoding.UTF8.GetBytes(_keyInfo.IV));
+            var decryptor = aes.CreateDecryptor(Encoding.UTF8.GetBytes(_keyInfo.Key), Encoding.UTF8.GetBytes(_keyInfo.IV));
             byte[] inputbyte = null;
             byte[] outputbyte = null;
             try
             {
                 inputbyte = Convert.FromBase64String(code);
-                outputbyte = tag.TransformFinalBlock(inputbyte, 0, inputbyte.Length);
+                outputbyte = decryptor.TransformFinalBlock(inputbyte, 0, inputbyte.Length);
             }
             catch (Exception error)
             {
@@ -43,9 +43,9 @@ namespace PelnoVex.KeyRelated.Services
             Aes aes = Aes.Create();
             aes.Mode = CipherMode.CBC;
             aes.Padding = PaddingMode.PKCS7;
-            var tag = aes.CreateEncryptor(Encoding.UTF8.GetBytes(_keyInfo.Key), Encoding.UTF8.GetBytes(_keyInfo.IV));
+            var encryptor = aes.CreateEncryptor(Encoding.UTF8.GetBytes(_keyInfo.Key), Encoding.UTF8.GetBytes(_keyInfo.IV));
             var inputbyte = Encoding.UTF8.GetBytes(code);
-            return Convert.ToBase64String(tag.TransformFinalBlock(inputbyte, 0, inputbyte.Length));
+            return Convert.ToBase64String(encryptor.TransformFinalBlock(inputbyte, 0, inputbyte.Length));
         }
 
         public string ProductCode(int count)
