@@ -2,7 +2,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using PelnoVex.EmailServer.Configs;
 using PelnoVex.EmailServer.Services;
-using System.Transactions;
 using PelnoVex.KeyRelated.Configs;
 using PelnoVex.KeyRelated.Interfaces;
 using PelnoVex.FileRelated.Services;

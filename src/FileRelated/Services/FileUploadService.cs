@@ -3,7 +3,6 @@ using PelnoVex.FileRelated.Models;
 using Microsoft.AspNetCore.Http;
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Threading.Tasks;
 
 namespace PelnoVex.FileRelated.Services

@@ -1,9 +1,7 @@
 using PelnoVex.KeyRelated.Configs;
 using PelnoVex.KeyRelated.Interfaces;
 using System;
-using System.IO;
 using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
 namespace PelnoVex.KeyRelated.Services
