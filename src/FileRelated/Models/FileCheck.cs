@@ -44,8 +44,7 @@ namespace PelnoVex.FileRelated.Models
             }
             var list = pathlist.ToList();
             list.Add(filename);
-            Tuple<bool, string> result = CombinePaths(list);
-            return result;
+            return CombinePaths(list);
         }
 
         /// <summary>
@@ -56,11 +55,6 @@ namespace PelnoVex.FileRelated.Models
         /// </param>
         private Tuple<bool, string> CombinePaths(IEnumerable<string> Paths)
         {
-            List<string> pathsList = new List<string>
-            {
-                folder
-            };
-
             // split up any folder names into individual strings, e.g. "some/path/here"
             List<string>? subdirs = Paths?.Select(Item => Item?.TrimStart('/').TrimEnd('/').Split('/'))?.Where(Item => Item != null).SelectMany(Item => Item).ToList();
             if (subdirs != null && subdirs.Any(dir => Path.IsPathRooted(dir) || dir.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Contains("..")))
@@ -90,8 +84,7 @@ namespace PelnoVex.FileRelated.Models
                 folder
             };
 
-            var list = pathlist;
-            IEnumerable<string[]>? splitItems = list?.Select(Item => Item?.TrimStart('/').TrimEnd('/').Split('/'))?.Where(Item => Item != null);
+            IEnumerable<string[]>? splitItems = pathlist?.Select(Item => Item?.TrimStart('/').TrimEnd('/').Split('/'))?.Where(Item => Item != null);
             // split up any folder names into individual strings, e.g. "some/path/here"
             List<string>? subdirs = splitItems.SelectMany(Item => Item).ToList();
 

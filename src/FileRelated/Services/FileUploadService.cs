@@ -167,9 +167,7 @@ namespace PelnoVex.FileRelated.Services
             string folder = Path.Combine(config.Folders, config.RootPath);
             FileCheck fileChk = new FileCheck(path, folder, filename);
 
-            var result = fileChk.BaseReadFile();
-
-            return result;
+            return fileChk.BaseReadFile();
         }
 
         /// <summary>
@@ -191,8 +189,7 @@ namespace PelnoVex.FileRelated.Services
             FileCheck fileChk = new FileCheck(path, folder, filename);
             Tuple<bool, string> fileresult = fileChk.CombineRootFileName();
 
-            var result = fileresult.Item1 && fileChk.DeleteFile(fileresult.Item2);
-            return result;
+            return fileresult.Item1 && fileChk.DeleteFile(fileresult.Item2);
         }
     }
 }

@@ -35,7 +35,6 @@ namespace PelnoVex.FileRelated.Services
 
         public bool FastUnZip(string zipFileName, string targetDir, string password = "")
         {
-            bool result = true;
             if (!File.Exists(zipFileName))
             {
                 return false;
@@ -53,7 +52,7 @@ namespace PelnoVex.FileRelated.Services
 
             string filter = null;
             fz.ExtractZip(zipFileName, targetDir, filter);
-            return result;
+            return true;
         }
     }
 
