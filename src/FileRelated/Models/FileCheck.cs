@@ -34,7 +34,7 @@ namespace PelnoVex.FileRelated.Models
         public string FileName { get => filename; set => filename = value; }
 
         /// <summary>
-        /// 組織路徑資料庫地位路徑
+        /// 組織路徑資料庫定址路徑
         /// </summary>
         public Tuple<bool, string> CombineDBFileName()
         {
